@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Reflection;
 using System.Data.SqlClient;
-using System.Data.OleDb;
 
 using Microsoft.Win32;
 using Autodesk.AdvanceSteel.Runtime;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Data.SqlClient;
-using System.Data.OleDb;
 
 using Microsoft.Win32;
 using Autodesk.AdvanceSteel.Runtime;

@@ -448,10 +448,8 @@ namespace Allano
                     table.Rows[row].Alignment = (CellAlignment)as_fontAlignDet;
                 }
 
-                // The title merge spans columns 0 to weldCount-1, one fewer than the filled
-                // columns, so the last weld column is outside the title. With a single weld and
-                // the decrement applied, this range becomes 0 to -1.
-                table.MergeCells(CellRange.Create(table, 0, 0, 0, weldCount - 1));
+                // The title merge spans the label column and every filled weld column.
+                table.MergeCells(CellRange.Create(table, 0, 0, 0, weldCount));
                 table.Rows[0].TextHeight = as_fontHeightHead;
                 table.Columns[0].Alignment = (CellAlignment)as_fontAlignHead;
 

@@ -27,6 +27,7 @@ using Autodesk.AdvanceSteel.BuildingStructure;
 using Autodesk.AdvanceSteel.CADLink.Database;
 using Autodesk.AutoCAD.Internal.Augi;
 using System.Dynamic;
+using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 
 
 namespace Allano

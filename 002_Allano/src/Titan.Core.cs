@@ -33,9 +33,8 @@ namespace Allano
                 BlockTableRecord tableRecord = (BlockTableRecord)acTrans.GetObject(Titan.msId, OpenMode.ForWrite);
                 TextStyleTable stl = acTrans.GetObject(db.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                 int rowsNum = finalTCMinfo.Count + 2;
-                // When globalVerVal is zero or negative one row fewer is allocated, but the loop
-                // below still writes to row Count + 1, so the list is then expected to hold one
-                // entry that the grid has no row for.
+                // When globalVerVal is zero or negative one row fewer is allocated, and the loop
+                // below leaves the list's last entry out.
                 if (Titan.globalVerVal <= 0d) rowsNum--;
                 int columnsNum = 5 + Titan.groupsNames.Count;
                 table.SetSize(rowsNum, columnsNum);
@@ -145,7 +144,7 @@ namespace Allano
                 }
 
 
-                for (int i = 0; i < finalTCMinfo.Count(); i++)
+                for (int i = 0; i < rowsNum - 2; i++)
                 {
                     double weightByRowTotal = 0;
                     table.Cells[i + 2, 0].TextString = finalTCMinfo[i].tsmStandardLongName;

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.AdvanceSteel.Modelling;
+using ObjectId = Autodesk.AdvanceSteel.CADLink.Database.ObjectId;
+
+namespace Allano
+{
+    /// <summary>The welds of one assembly, found from its main part, for the weld schedule of TTNBOMBLT.</summary>
+    public class WeldMPinfo
+    {
+        public string wldMainPartName = "";
+        public int wldMPQty = 1;
+        /// <summary>One entry per weld of the assembly: type, leg and length.</summary>
+        public List<string> wldMPstring = new List<string>();
+        /// <summary>Total length of the assembly's welds.</summary>
+        public double wldReduceLenght;
+        public string wldSort = "";
+
+        public WeldMPinfo(ObjectId mainPart)
+        {
+            AtomicElement mp = DatabaseManager.Open(mainPart) as AtomicElement;
+            wldMainPartName = mp.MainPartPrefix + mp.MainPartNumber;
+            wldSort = Titan.AddZero(wldMainPartName);
+            IEnumerable<ObjectId> parts;
+            mp.GetConnectedObjects(out parts, AtomicElement.eAssemblyLocation.kMountingParts);
+            ClassTypeFilter filter = new ClassTypeFilter();
+            filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kWeldPattern);
+            ObjectId[] weldIds;
+            DatabaseManager.GetModelObjectIds(out weldIds, filter);
+            foreach (ObjectId weldId in weldIds)
+            {
+                WeldPattern weld = DatabaseManager.Open(weldId) as WeldPattern;
+                IEnumerable<ObjectId> joined;
+                weld.GetConnectedObjects(out joined, AtomicElement.eAssemblyLocation.kUnknownLocation);
+                if (!joined.Any(parts.Contains)) continue;
+                double length = weld is WeldLine ? Math.Round(((WeldLine)weld).Length) : 0;
+                wldMPstring.Add(weld.GetWeldType(WeldPattern.eSeamPosition.kFront) + " " + weld.Thickness + " x " + length);
+                wldReduceLenght += length;
+            }
+        }
+    }
+}

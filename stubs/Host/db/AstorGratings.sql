@@ -1,0 +1,1 @@
+-- Stand-in for the host's gratings database (AstorGratings.mdf): the plug-in reads nothing from it.
