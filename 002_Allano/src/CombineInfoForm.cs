@@ -149,18 +149,7 @@ namespace Allano
         {
             DocumentManager.LockCurrentDocument();
             Transaction trans = TransactionManager.StartTransaction();
-            List<ObjectId> partIds = PartIds(assembly);
-            ClassTypeFilter filter = new ClassTypeFilter();
-            filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kWeldPattern);
-            ObjectId[] weldIds;
-            DatabaseManager.GetModelObjectIds(out weldIds, filter);
-            List<SinglePartInfo> welds = new List<SinglePartInfo>();
-            foreach (ObjectId weldId in weldIds)
-            {
-                IEnumerable<ObjectId> joined;
-                ((WeldPattern)DatabaseManager.Open(weldId)).GetConnectedObjects(out joined, AtomicElement.eAssemblyLocation.kUnknownLocation);
-                if (joined.Any(partIds.Contains)) welds.Add(new SinglePartInfo(weldId));
-            }
+            List<SinglePartInfo> welds = WeldMPinfo.WeldsJoining(PartIds(assembly)).Select(id => new SinglePartInfo(id)).ToList();
             trans.Commit();
             DocumentManager.UnlockCurrentDocument();
             return welds;

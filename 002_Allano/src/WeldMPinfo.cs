@@ -26,20 +26,28 @@ namespace Allano
             wldSort = Titan.AddZero(wldMainPartName);
             IEnumerable<ObjectId> parts;
             mp.GetConnectedObjects(out parts, AtomicElement.eAssemblyLocation.kMountingParts);
-            ClassTypeFilter filter = new ClassTypeFilter();
-            filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kWeldPattern);
-            ObjectId[] weldIds;
-            DatabaseManager.GetModelObjectIds(out weldIds, filter);
-            foreach (ObjectId weldId in weldIds)
+            foreach (ObjectId weldId in WeldsJoining(parts))
             {
                 WeldPattern weld = DatabaseManager.Open(weldId) as WeldPattern;
-                IEnumerable<ObjectId> joined;
-                weld.GetConnectedObjects(out joined, AtomicElement.eAssemblyLocation.kUnknownLocation);
-                if (!joined.Any(parts.Contains)) continue;
                 double length = weld is WeldLine ? Math.Round(((WeldLine)weld).Length) : 0;
                 wldMPstring.Add(weld.GetWeldType(WeldPattern.eSeamPosition.kFront) + " " + weld.Thickness + " x " + length);
                 wldReduceLenght += length;
             }
+        }
+
+        /// <summary>The welds of the model that join any of the given parts.</summary>
+        public static List<ObjectId> WeldsJoining(IEnumerable<ObjectId> parts)
+        {
+            ClassTypeFilter filter = new ClassTypeFilter();
+            filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kWeldPattern);
+            ObjectId[] weldIds;
+            DatabaseManager.GetModelObjectIds(out weldIds, filter);
+            return weldIds.Where(weldId =>
+            {
+                IEnumerable<ObjectId> joined;
+                ((WeldPattern)DatabaseManager.Open(weldId)).GetConnectedObjects(out joined, AtomicElement.eAssemblyLocation.kUnknownLocation);
+                return joined.Any(parts.Contains);
+            }).ToList();
         }
     }
 }
