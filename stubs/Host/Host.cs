@@ -192,8 +192,8 @@ namespace Autodesk.Stub
             });
         }
 
-        /// <summary>Runs the action on the UI thread and tells what it did: message boxes, changed
-        /// parts of the drawing, command-line messages, or the exception it ended with.</summary>
+        /// <summary>Runs the action on the UI thread and tells what it did: message boxes, new,
+        /// changed and removed parts of the drawing, command-line messages, or the exception it ended with.</summary>
         public static string Do(Action action)
         {
             IDictionary<string, string> before = StubDrawing.Describe();
@@ -208,12 +208,15 @@ namespace Autodesk.Stub
                 }
             }));
             foreach (string text in Dialogs.Skip(dialogs)) output.AppendLine("Message box: " + text);
-            foreach (KeyValuePair<string, string> entry in StubDrawing.Describe())
+            IDictionary<string, string> after = StubDrawing.Describe();
+            foreach (KeyValuePair<string, string> entry in after)
             {
                 string old;
                 if (!before.TryGetValue(entry.Key, out old) || old != entry.Value)
                     output.AppendLine(entry.Key == "marked" ? "Marked: " + entry.Value : entry.Value);
             }
+            foreach (KeyValuePair<string, string> entry in before.Where(e => !after.ContainsKey(e.Key)))
+                output.AppendLine("Removed: " + entry.Value);
             string lines = string.Concat(StubDrawing.Messages.Skip(messages));
             output.Append(lines.Length == 0 || lines.EndsWith("\n") ? lines : lines + "\n");
             return output.ToString();
