@@ -31,6 +31,11 @@ namespace Autodesk.Stub
         /// <summary>Every modeless dialog the plug-in showed.</summary>
         public static readonly List<Form> Modeless = new List<Form>();
 
+        // The drawing's description, message box and command-line message counts at the end of
+        // the last printout: the next one reports against them, so what a window did is printed too.
+        static IDictionary<string, string> shown;
+        static int shownDialogs, shownMessages;
+
         static readonly Dictionary<string, MethodInfo> commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
         static Control ui;
@@ -42,13 +47,13 @@ namespace Autodesk.Stub
             Console.SetOut(new StreamWriter(Console.OpenStandardOutput(), new UTF8Encoding(false)) { AutoFlush = true });
             if (args.Length == 0 || args[0].StartsWith("--"))
             {
-                Console.WriteLine("usage: mono Host.exe <model.json> [--lang RUS]");
+                Console.WriteLine("usage: mono Host.exe <model.json> [--lang RUS] [--dialogs]");
                 return 2;
             }
             int lang = Array.IndexOf(args, "--lang");
             Setup(lang >= 0 && lang + 1 < args.Length ? args[lang + 1] : "ENU");
             Start();
-            Modal = Accept;
+            if (Array.IndexOf(args, "--dialogs") < 0) Modal = Accept;
             ModelFile.Load(args[0]);
             while (true)
             {
@@ -156,6 +161,7 @@ namespace Autodesk.Stub
             Modeless.Clear();
             Dialogs.Clear();
             Answers.Clear();
+            shown = null;
         }
 
         // Mono shows a message box as a form of its own; it is answered by setting its result.
@@ -170,11 +176,12 @@ namespace Autodesk.Stub
             }
         }
 
-        /// <summary>Runs one command line: a command name, or SELECT with hex handles (the pick set).</summary>
+        /// <summary>Runs one command line: a command name, SELECT with hex handles (the pick set), or
+        /// nothing, which prints what the drawing's windows did since the last printout.</summary>
         public static string Run(string line)
         {
             string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0) return "";
+            if (words.Length == 0) return Do(() => { });
             if (words[0].Equals("SELECT", StringComparison.OrdinalIgnoreCase))
             {
                 StubDrawing.Selection.Clear();
@@ -192,34 +199,42 @@ namespace Autodesk.Stub
             });
         }
 
-        /// <summary>Runs the action on the UI thread and tells what it did: message boxes, new,
-        /// changed and removed parts of the drawing, command-line messages, or the exception it ended with.</summary>
+        /// <summary>Runs the action on the UI thread and tells what changed since the last printout:
+        /// message boxes, new, changed and removed parts of the drawing, command-line messages, or
+        /// the exception the action ended with.</summary>
         public static string Do(Action action)
         {
-            IDictionary<string, string> before = StubDrawing.Describe();
-            int messages = StubDrawing.Messages.Count, dialogs = Dialogs.Count;
             var output = new StringBuilder();
             ui.Invoke(new Action(() =>
             {
+                if (shown == null) Mark(StubDrawing.Describe());
                 try { action(); }
                 catch (Exception e)
                 {
                     output.AppendLine("Exception: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
                 }
+                foreach (string text in Dialogs.Skip(shownDialogs)) output.AppendLine("Message box: " + text);
+                IDictionary<string, string> after = StubDrawing.Describe();
+                foreach (KeyValuePair<string, string> entry in after)
+                {
+                    string old;
+                    if (!shown.TryGetValue(entry.Key, out old) || old != entry.Value)
+                        output.AppendLine(entry.Key == "marked" ? "Marked: " + entry.Value : entry.Value);
+                }
+                foreach (KeyValuePair<string, string> entry in shown.Where(e => !after.ContainsKey(e.Key)))
+                    output.AppendLine("Removed: " + entry.Value);
+                string lines = string.Concat(StubDrawing.Messages.Skip(shownMessages));
+                output.Append(lines.Length == 0 || lines.EndsWith("\n") ? lines : lines + "\n");
+                Mark(after);
             }));
-            foreach (string text in Dialogs.Skip(dialogs)) output.AppendLine("Message box: " + text);
-            IDictionary<string, string> after = StubDrawing.Describe();
-            foreach (KeyValuePair<string, string> entry in after)
-            {
-                string old;
-                if (!before.TryGetValue(entry.Key, out old) || old != entry.Value)
-                    output.AppendLine(entry.Key == "marked" ? "Marked: " + entry.Value : entry.Value);
-            }
-            foreach (KeyValuePair<string, string> entry in before.Where(e => !after.ContainsKey(e.Key)))
-                output.AppendLine("Removed: " + entry.Value);
-            string lines = string.Concat(StubDrawing.Messages.Skip(messages));
-            output.Append(lines.Length == 0 || lines.EndsWith("\n") ? lines : lines + "\n");
             return output.ToString();
+        }
+
+        static void Mark(IDictionary<string, string> drawing)
+        {
+            shown = drawing;
+            shownDialogs = Dialogs.Count;
+            shownMessages = StubDrawing.Messages.Count;
         }
     }
 }
