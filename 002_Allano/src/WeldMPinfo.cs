@@ -28,9 +28,9 @@ namespace Allano
             mp.GetConnectedObjects(out parts, AtomicElement.eAssemblyLocation.kMountingParts);
             foreach (ObjectId weldId in WeldsJoining(parts))
             {
-                WeldPattern weld = DatabaseManager.Open(weldId) as WeldPattern;
-                double length = weld is WeldLine ? Math.Round(((WeldLine)weld).Length) : 0;
-                wldMPstring.Add(weld.GetWeldType(WeldPattern.eSeamPosition.kFront) + " " + weld.Thickness + " x " + length);
+                SinglePartInfo weld = new SinglePartInfo(weldId);
+                double length = Math.Round(weld.sasWeldLength);
+                wldMPstring.Add(weld.sasWeldType + " " + weld.sasWeldThickness + " x " + length);
                 wldReduceLenght += length;
             }
         }
