@@ -47,6 +47,26 @@ namespace Allano.Tests
         }
 
         [Fact]
+        public void PartOfAssembliesWhoseNumbersContainEachOtherNamesBoth()
+        {
+            TestHost.Start("bom.json", "RUS");
+            foreach (long handle in new[] { 0x100, 0x101, 0x102 })
+                ((Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement)Autodesk.Stub.SteelModel.Find(handle)).MainPartNumber = "11";
+            TestHost.Run("TTNBOM");
+            Assert.Equal("p1 B11, B1|p2 B11, B1", string.Join("|", Titan.SPgroupedInfo.Take(2).Select(p => p.sasSPnum + " " + p.sasMPnum)));
+        }
+
+        [Fact]
+        public void NoPartsPickedWarnsAndReleasesTheDocument()
+        {
+            TestHost.Start("bolts.json", "RUS");
+            TestHost.Run("SELECT 105");
+            Assert.DoesNotContain("Left open", TestHost.Run("TTNBOM"));
+            Assert.DoesNotContain("Left open", TestHost.Run("TTNBOMPRELIM"));
+            Assert.Equal(2, TestHost.Dialogs.Count(d => d == "Model doesn't contains elements!"));
+        }
+
+        [Fact]
         public void BomPrelimRefusesInEnglishAndListsMarksInRussian()
         {
             Bom("ENU");

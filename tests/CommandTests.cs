@@ -38,6 +38,7 @@ namespace Allano.Tests
             Assert.Contains("Layer _IPE_IPE300 colour 30", output);
             Assert.Equal("_HEA_HEA200", Part("B2").Layer);
             Assert.Contains("_HEA_HEA200\n_IPE_IPE300\n", output);
+            Assert.DoesNotContain("Left open", output);
             Assert.Equal(new[] { "0", "Columns", "Beams" }, Titan.originalLayers.Select(l => l.layerName));
             Assert.Contains("saved", TestHost.Dialogs.Single());
         }
@@ -47,10 +48,12 @@ namespace Allano.Tests
         {
             TestHost.Start("commands.json");
             TestHost.Run("SELECT B1");
-            TestHost.Run("TTNWHTGRP");
+            Assert.DoesNotContain("Left open", TestHost.Run("TTNWHTGRP"));
             TestHost.Run("SELECT C3");
             TestHost.Run("TTNWHTGRP");
-            Assert.Equal(new[] { "Element is in groups  Columns| Frame| ", "Element doesn't belong to any group!" }, TestHost.Dialogs);
+            TestHost.Run("SELECT");
+            Assert.DoesNotContain("Left open", TestHost.Run("TTNWHTGRP"));
+            Assert.Equal(new[] { "Element is in groups  Columns| Frame| ", "Element doesn't belong to any group!", "You missed" }, TestHost.Dialogs);
         }
 
         [Fact]
@@ -62,8 +65,11 @@ namespace Allano.Tests
             Assert.Contains("Group Пластина: C2 C3", output);
             TestHost.Start("commands.json");
             Part("C3").MainPartNumber = "";
-            TestHost.Run("ТТНГРПОФУНКЦ");
+            Assert.DoesNotContain("Left open", TestHost.Run("ТТНГРПОФУНКЦ"));
             Assert.StartsWith("Unnumbered single parts", TestHost.Dialogs.Single());
+            Part("C3").MainPartNumber = "Not defined";
+            Assert.DoesNotContain("Left open", TestHost.Run("ТТНГРПОФУНКЦ"));
+            Assert.Equal("Main part not defined. Need full numbering!", TestHost.Dialogs.Last());
         }
 
         [Fact]
@@ -92,6 +98,8 @@ namespace Allano.Tests
             Assert.Contains("Joint type: Base plate joint\nPlateThickness\n", TestHost.Run("TTNREADJOINTS"));
             TestHost.Run("SELECT B3");
             Assert.DoesNotContain("Exception", TestHost.Run("TTNGE"));
+            TestHost.Run("SELECT C1");
+            Assert.Equal("", TestHost.Run("TTNGE"));
         }
 
         [Fact]

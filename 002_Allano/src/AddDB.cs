@@ -57,12 +57,13 @@ namespace Allano
                 // names ending with it.
                 if (g.Contains(".qry")) // Only .qry files processed
                 {
-                    // Files are read as UTF-16, and each line is sent as a separate SQL command; a
-                    // statement must not span lines.
+                    // Files are read as UTF-16, and each non-blank line is sent as a separate SQL
+                    // command; a statement must not span lines.
                     string[] tekst2 = File.ReadAllLines(g, Encoding.Unicode); // Open file
 
                     foreach (string comandOLEDB2 in tekst2)
                     {
+                        if (comandOLEDB2.Trim() == "") continue;
                         try
                         {
                             // Each line opens its own connection, so a failing line does not stop

@@ -267,8 +267,9 @@ namespace Allano
                 }
                 Utils.SelectObjects(objIds);
                 // The selected parts are passed to the marking command so they can be marked
-                // together.
-                ed.Command("._AstM4CommMarkSelAdd");
+                // together. This command runs in the application context, so the marking command
+                // is queued and runs once this one has ended.
+                Application.DocumentManager.MdiActiveDocument.SendStringToExecute("._AstM4CommMarkSelAdd\n", false, false, true);
             }
 
             // Every path that passes the settings check ends with commit and unlock, including the

@@ -24,9 +24,8 @@ namespace Allano
             (List<SinglePartInfo> AssemblyInfo, string AssemblyName)
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            // The document lock is released only at the end of the method. An exception inside the
-            // transaction skips Dispose, leaving the document locked.
-            DocumentLock acLckDoc = doc.LockDocument();
+            // The document lock is released when the method ends, an exception included.
+            using DocumentLock acLckDoc = doc.LockDocument();
             double AssemblyWeight = 0;
 
 
@@ -284,7 +283,6 @@ namespace Allano
                 acTrans.Commit();
             }
 
-            acLckDoc.Dispose();
         }
 
         /// <summary>
@@ -299,7 +297,7 @@ namespace Allano
 
 
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            DocumentLock acLckDoc = doc.LockDocument();
+            using DocumentLock acLckDoc = doc.LockDocument();
             double AssemblyPaint = 0;
 
             Database acCurDb = HostApplicationServices.WorkingDatabase;
@@ -462,7 +460,6 @@ namespace Allano
 
                 acTrans.Commit();
             }
-            acLckDoc.Dispose();
         }
 
         /// <summary>
@@ -478,7 +475,7 @@ namespace Allano
 
 
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            DocumentLock acLckDoc = doc.LockDocument();
+            using DocumentLock acLckDoc = doc.LockDocument();
             double ListWeight = 0;
             double AssemblyWeight = 0;
 
@@ -672,7 +669,6 @@ namespace Allano
                 acTrans.Commit();
             }
 
-            acLckDoc.Dispose();
         }
     }
 

@@ -18,10 +18,9 @@ namespace Allano
         {
             // Builds the assembly schedule: a title row, two header rows, one row per assembly,
             // then a total row, so the table has Count + 4 rows. The document lock is taken for
-            // the whole method and released only at the end, so an exception leaves it held until
-            // collection.
+            // the whole method and released when it ends, an exception included.
             Document doc = acApp.DocumentManager.MdiActiveDocument;
-            DocumentLock docLock = doc.LockDocument();
+            using DocumentLock docLock = doc.LockDocument();
             Database db = HostApplicationServices.WorkingDatabase;
             Table table = new Table();
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -160,7 +159,6 @@ namespace Allano
                 SetTableOptions(createdTable, textStyles);
                 tr.Commit();
             }
-            docLock.Dispose();
         }
 
         // таблица площадей покраски
@@ -170,7 +168,7 @@ namespace Allano
             // (title, two header rows, data, total), but the drawing number is written without a
             // license check.
             Document doc = acApp.DocumentManager.MdiActiveDocument;
-            DocumentLock docLock = doc.LockDocument();
+            using DocumentLock docLock = doc.LockDocument();
             Database db = HostApplicationServices.WorkingDatabase;
             Table table = new Table();
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -286,7 +284,6 @@ namespace Allano
                 SetTableOptions(createdTable, textStyles);
                 tr.Commit();
             }
-            docLock.Dispose();
         }
 
         // таблица "Требуется изготовить"
@@ -295,7 +292,7 @@ namespace Allano
             // Builds the "required to produce" schedule with four columns: name, quantity, and a
             // weight pair split into per-piece and total. Its widths come from the RPBC keys.
             Document doc = acApp.DocumentManager.MdiActiveDocument;
-            DocumentLock docLock = doc.LockDocument();
+            using DocumentLock docLock = doc.LockDocument();
             Database db = HostApplicationServices.WorkingDatabase;
             Table table = new Table();
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -403,7 +400,6 @@ namespace Allano
                 SetTableOptions(createdTable, textStyles);
                 tr.Commit();
             }
-            docLock.Dispose();
         }
 
         // таблица сварных швов
@@ -413,7 +409,7 @@ namespace Allano
             // with column 0 holding the labels and one column per weld. The table options step
             // used by the other tables is not run here.
             Document doc = acApp.DocumentManager.MdiActiveDocument;
-            DocumentLock docLock = doc.LockDocument();
+            using DocumentLock docLock = doc.LockDocument();
             Database db = HostApplicationServices.WorkingDatabase;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
@@ -519,7 +515,6 @@ namespace Allano
                 tr.AddNewlyCreatedDBObject(table, true);
                 tr.Commit();
             }
-            docLock.Dispose();
         }
     }
 }

@@ -633,6 +633,7 @@ namespace Allano
                     {
                         as_XcoordinateSpec = 0;
                         as_YcoordinateSpec = 0;
+                        as_fontHeightHead = 0.0984251968503937;
                         as_fontHeightDet = 0.0984251968503937;// default fonts / 25.4 because of INCH
                         as_rowHeightHead = 0.11811023622047245;
                         as_rowHeightDet = 0.31496062992125984;
@@ -702,6 +703,7 @@ namespace Allano
                     {
                         as_XcoordinateSpec = 0;
                         as_YcoordinateSpec = 0;
+                        as_fontHeightHead = 2.5;
                         as_fontHeightDet = 2.5;     // default fonts
                         as_rowHeightHead = 3;
                         as_rowHeightDet = 8;

@@ -296,7 +296,7 @@ namespace Allano
         public void CreateLayer(string layerName,int layerNum)
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Application.DocumentManager.MdiActiveDocument;
-            DocumentLock docLock = doc.LockDocument();
+            using DocumentLock docLock = doc.LockDocument();
             Database db = HostApplicationServices.WorkingDatabase;
             using (Autodesk.AutoCAD.DatabaseServices.Transaction trans = db.TransactionManager.StartTransaction())
             {
@@ -337,7 +337,7 @@ namespace Allano
         public void CreateLayer(string layerName, short color)
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Application.DocumentManager.MdiActiveDocument;
-            DocumentLock docLock = doc.LockDocument();
+            using DocumentLock docLock = doc.LockDocument();
             Database db = HostApplicationServices.WorkingDatabase;
             using (Autodesk.AutoCAD.DatabaseServices.Transaction trans = db.TransactionManager.StartTransaction())
             {
@@ -368,7 +368,7 @@ namespace Allano
         public void SaveOriginalLayers()
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Application.DocumentManager.MdiActiveDocument;
-            DocumentLock docLock = doc.LockDocument();
+            using DocumentLock docLock = doc.LockDocument();
             Database db = HostApplicationServices.WorkingDatabase;
             using (Autodesk.AutoCAD.DatabaseServices.Transaction trans = db.TransactionManager.StartTransaction())
             {
@@ -525,6 +525,8 @@ namespace Allano
                         System.Windows.Forms.MessageBox.Show(ReadINI(iniTransPath, "Dialogs", "Unnumbered single parts or assemblies were found.") + " " +
                             ReadINI(iniTransPath, "Dialogs", "For this command to work correctly, the model must be fully numbered."),
                             ReadINI(iniTransPath, "Dialogs", "Warning!"));
+                        tr.Commit();
+                        DocumentManager.UnlockCurrentDocument();
                         return;
                     }
                     else
@@ -552,7 +554,7 @@ namespace Allano
                         AtomicElement atomElem = DatabaseManager.Open(objID) as AtomicElement;
                         // This compares against the translated "Not defined" text. A main part
                         // that is not defined stops the command part way through, after groups for
-                        // earlier roles may already have been filled.
+                        // earlier roles may already have been filled; those are committed.
                         if (atomElem.MainPartNumber != ReadINI(iniTransPath, "SystemValues", "Not defined"))
                         {
                             if (atomElem.IsMainPart == true)
@@ -581,6 +583,8 @@ namespace Allano
                         {
                             System.Windows.Forms.MessageBox.Show(ReadINI(iniTransPath, "Dialogs", "Main part not defined. Need full numbering!"),
                                 ReadINI(iniTransPath, "Dialogs", "Warning!"));
+                            tr.Commit();
+                            DocumentManager.UnlockCurrentDocument();
                             return;
                         }
                     }
@@ -594,10 +598,10 @@ namespace Allano
                         objIDs.Add(acadId);
                     }
 
-                    // The group is filled by selecting the parts and then sending the add-to-group
-                    // command with the role name. The order of these two steps matters.
+                    // The group is filled by selecting the parts and then running the add-to-group
+                    // command with the role name at once, while this role's parts are selected.
                     Autodesk.AutoCAD.Internal.Utils.SelectObjects(objIDs.ToArray());                      
-                    ACADapp.ActiveDocument.SendCommand("._AstM11CommAddToGroup \"" + roleName + "\" ");
+                    Application.DocumentManager.MdiActiveDocument.Editor.Command("._AstM11CommAddToGroup", "\"" + roleName + "\"");
                     // The lists are cleared per role so that one role's parts are not added to the
                     // next role's group.
                     objIDs.Clear();
@@ -663,9 +667,10 @@ namespace Allano
 
                     MessageBox.Show(ReadINI(iniTransPath, "Dialogs", "Element is in groups") + " " + groups);
                 }
-                tr.Commit();
 
             }
+            tr.Commit();
+            DocumentManager.UnlockCurrentDocument();
 
         }
     }

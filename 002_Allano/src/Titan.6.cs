@@ -40,7 +40,10 @@ namespace Allano
             if (CountOfPlates > 0)
                 Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(ss);
             else
+            {
+                ts.Commit();
                 return;
+            }
             // pickMaterial stays null when the user makes no choice, and then no element is
             // changed.
             if (ss.pickMaterial != null)
@@ -529,10 +532,10 @@ namespace Allano
             x = UserInteraction.SelectObject();
             BoltPattern boltPattern = DatabaseManager.Open(x) as BoltPattern;
             Vector3d n = new Vector3d();
-            n = boltPattern.Normal;
             string title = "";
             if (null != boltPattern)
             {
+                n = boltPattern.Normal;
                 boltPattern.GetConnectedObjects(out IEnumerable<ObjectId> objects, AtomicElement.eAssemblyLocation.kUnknownLocation);
                 foreach (ObjectId id in objects)
                 {
@@ -553,8 +556,11 @@ namespace Allano
             }
 
             ScrewBoltPattern scrPattern = DatabaseManager.Open(x) as ScrewBoltPattern;
-            MessageBox.Show(title + "\nD" + scrPattern.ScrewDiameter.ToString() + "мм Пакет:" + scrPattern.BoltAssembly + " Толщина:" + Math.Round(scrPattern.BindingLength, 3).ToString() + "\nx " + n.x.ToString() + " y " + n.y.ToString() + " z " + n.z.ToString());
-            scrPattern.ScrewLength = 125;
+            if (null != scrPattern)
+            {
+                MessageBox.Show(title + "\nD" + scrPattern.ScrewDiameter.ToString() + "мм Пакет:" + scrPattern.BoltAssembly + " Толщина:" + Math.Round(scrPattern.BindingLength, 3).ToString() + "\nx " + n.x.ToString() + " y " + n.y.ToString() + " z " + n.z.ToString());
+                scrPattern.ScrewLength = 125;
+            }
             ts.Commit();
         }
         /// <summary>
@@ -620,9 +626,8 @@ namespace Allano
             var ts = TransactionManager.StartTransaction();
             ObjectId[] ids;
             ClassTypeFilter Filter = new ClassTypeFilter();
-            // Only solids are collected. Those that cast to UserAutoConstructionObject are the
-            // joints reported below.
-            Filter.AppendAcceptedClass(FilerObject.eObjectType.kSolid);
+            // Only joints (user auto-construction objects) are collected and reported below.
+            Filter.AppendAcceptedClass(FilerObject.eObjectType.kUserAutoConstructionObject);
             DatabaseManager.GetModelObjectIds(out ids, Filter);
             Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
             foreach (ObjectId id in ids)
@@ -657,10 +662,13 @@ namespace Allano
             DocumentManager.LockCurrentDocument();
             var ts = TransactionManager.StartTransaction();
             Beam beam = DatabaseManager.Open(id) as Beam;
-            ModelerBody body = beam.GetModeler(BodyContext.eBodyContext.kGeometry);
-            Point3d[] points;
-            ModelerBody.FaceInfo[] info;
-            body.getBrepInfo(out points, out info);
+            if (beam != null)
+            {
+                ModelerBody body = beam.GetModeler(BodyContext.eBodyContext.kGeometry);
+                Point3d[] points;
+                ModelerBody.FaceInfo[] info;
+                body.getBrepInfo(out points, out info);
+            }
             ts.Commit();
             DocumentManager.UnlockCurrentDocument();
         }

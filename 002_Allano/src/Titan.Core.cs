@@ -21,9 +21,8 @@ namespace Allano
         public static void DrawTableTSM(List<TSMInfo> finalTCMinfo)
         {
             Document currentDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            // The lock is released only by the Dispose at the end, so an exception anywhere in
-            // between leaves the document locked.
-            DocumentLock docLock = currentDoc.LockDocument();
+            // The lock is released when the method ends, an exception included.
+            using DocumentLock docLock = currentDoc.LockDocument();
             Table table = new Table();
 
             Database db = HostApplicationServices.WorkingDatabase;
@@ -257,16 +256,13 @@ namespace Allano
                         createdTable.SetTextRotation(2, i + 4, RotationAngle.Degrees090);
                     }
 
-                    // The second assignment replaces the first rather than combining the flags, so
-                    // only RepeatTopLabels stays set.
                     createdTable.BreakOptions = TableBreakOptions.EnableBreaking;
-                    createdTable.BreakOptions = TableBreakOptions.RepeatTopLabels;
+                    createdTable.BreakOptions |= TableBreakOptions.RepeatTopLabels;
 
                     acTrans.Commit();
                 }
             }
 
-            docLock.Dispose();
         }
 
         public static void SetTableTextMargin(Table tableName, int ColumnsNum, int RowsNum)
@@ -304,7 +300,7 @@ namespace Allano
             tab.Rows[2].Height = Titan.as_rowHeightHead;
 
             tab.BreakOptions = TableBreakOptions.EnableBreaking;
-            tab.BreakOptions = TableBreakOptions.RepeatTopLabels;
+            tab.BreakOptions |= TableBreakOptions.RepeatTopLabels;
         }
 
         /// <summary>

@@ -59,10 +59,12 @@ namespace Allano
 			}
 			else
 			{
-				// This return happens after the lock and transaction start, and neither is
-				// released on this path.
+				// This return happens after the lock and transaction start, so both are released
+				// first.
 				MessageBox.Show(ReadINI(iniTransPath, "Dialogs", "Model doesn't contains elements!"),
 					ReadINI(iniTransPath, "Dialogs", "Warning!"), MessageBoxButtons.OK);
+				acTrans.Commit();
+				Autodesk.AdvanceSteel.DocumentManagement.DocumentManager.UnlockCurrentDocument();
 				return;
 			}
 			GetDocumentsInfo();
@@ -163,9 +165,8 @@ namespace Allano
 					{
 						spig.sasQty += groupSP.sasQty;
 						spig.sasHandleList.Add(groupSP.sasHandle);
-						// Assembly numbers are joined with ", " and checked by substring, so a
-						// number contained in an already listed one is not appended again.
-						if (!spig.sasMPnum.Contains(groupSP.sasMPnum))
+						// Assembly numbers are joined with ", " and each one is listed once.
+						if (!spig.sasMPnum.Split(new[] { ", " }, StringSplitOptions.None).Contains(groupSP.sasMPnum))
 						{
 							spig.sasMPnum = spig.sasMPnum + ", " + groupSP.sasMPnum;
 						}
@@ -321,6 +322,8 @@ namespace Allano
 			{
 				MessageBox.Show(ReadINI(iniTransPath, "Dialogs", "Model doesn't contains elements!"),
 					ReadINI(iniTransPath, "Dialogs", "Warning!"), MessageBoxButtons.OK);
+				acTrans.Commit();
+				Autodesk.AdvanceSteel.DocumentManagement.DocumentManager.UnlockCurrentDocument();
 				return;
 			}
 			foreach (Autodesk.AdvanceSteel.CADLink.Database.ObjectId objId in SelectedObjectsASID)
@@ -576,11 +579,13 @@ namespace Allano
 					}
 				}
 			}
-			// This return skips the commit and unlock below.
+			// This return commits and unlocks as the end of the method does.
 			if (boltsInfo.Count() == 0 && WeldSchedule.Count() == 0)
 			{
 				MessageBox.Show(ReadINI(iniTransPath, "Dialogs", "Model doesn't contains connection elements!"),
 					ReadINI(iniTransPath, "Dialogs", "Warning!"), MessageBoxButtons.OK);
+				acTrans.Commit();
+				Autodesk.AdvanceSteel.DocumentManagement.DocumentManager.UnlockCurrentDocument();
 				return;
 			}
 			WeldSchedule = WeldSchedule.OrderBy(x => x.wldSort).ToList();

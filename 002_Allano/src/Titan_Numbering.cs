@@ -232,7 +232,7 @@ namespace Allano
 		// Не делает запись если группа начинается с нижнего подчерка.
 		// Если находит элемент сразу в нескольких группах, то в атрибут записывает "Несколько групп".
 
-		[CommandMethod("TEST_GROUP", " TOATTR9", "TTNGRPTOATTR9", CommandFlags.UsePickSet | CommandFlags.Redraw | CommandFlags.Modal)]
+		[CommandMethod("TEST_GROUP", "TTNGRPTOATTR9", "TTNGRPTOATTR9", CommandFlags.UsePickSet | CommandFlags.Redraw | CommandFlags.Modal)]
 		public void GroupToAttribute()
 		{
 			DocumentManager.LockCurrentDocument();
@@ -279,12 +279,11 @@ namespace Allano
 									if (atomicE != null)
 									{
 										// A second non-underscore group overwrites the group name
-										// with the "Multiple groups" text. A third group adds the
-										// element to elementInTwoGroups again, so the count in the
-										// warning can exceed the number of elements.
+										// with the "Multiple groups" text. The element is counted
+										// in elementInTwoGroups once, however many groups hold it.
 										if (elementInGroupWithoutSkeetch.Contains(objID))
 										{
-											elementInTwoGroups.Add(objID);
+											if (!elementInTwoGroups.Contains(objID)) elementInTwoGroups.Add(objID);
 											atomicE.SetUserAttribute(9, ReadINI(iniTransPath, "ACADtables", "Multiple groups"));
 										}
 										else

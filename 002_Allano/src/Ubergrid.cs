@@ -30,10 +30,11 @@ namespace Allano
                                                 " Лицензия не найдена.", "Titan");
                 return;
             }
+            Autodesk.AdvanceSteel.CADAccess.Transaction transaction = null;
             try
             {
                 Autodesk.AdvanceSteel.DocumentManagement.DocumentManager.LockCurrentDocument();
-                Autodesk.AdvanceSteel.CADAccess.Transaction transaction = Autodesk.AdvanceSteel.CADAccess.TransactionManager.StartTransaction();
+                transaction = Autodesk.AdvanceSteel.CADAccess.TransactionManager.StartTransaction();
 
                 // Options and version paths are loaded first so that iniOptionsPath points at the
                 // current options file before any grid values are read from it.
@@ -54,13 +55,18 @@ namespace Allano
                 // until the user closes it.
                 Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(en_form);
 
-                // Commit and unlock run only on the success path; an exception skips both and just
-                // shows its message.
+                // Commit and unlock run on the success path; an exception aborts the transaction,
+                // unlocks and shows its message.
                 transaction.Commit();
                 Autodesk.AdvanceSteel.DocumentManagement.DocumentManager.UnlockCurrentDocument();
             }
             catch (Exception ex)
             {
+                if (transaction != null)
+                {
+                    transaction.Abort();
+                    Autodesk.AdvanceSteel.DocumentManagement.DocumentManager.UnlockCurrentDocument();
+                }
                 MessageBox.Show(ex.Message);
             }
         }

@@ -36,18 +36,16 @@ namespace Autodesk.AdvanceSteel.CADAccess
             kPlateObject, kPlate, kFoldedPlate, kGratingPanel, kSpecialPart,
             kBoltPattern, kScrewBoltPattern, kCircleScrewBoltPattern, kCountableScrewBoltPattern, kFinitRectScrewBoltPattern,
             kInfinitRectScrewBoltPattern, kInfinitMidScrewBoltPattern, kAnchorPattern,
-            kWeldPattern, kWeldLine, kFeatureObject, kBeamShortening, kConnectionHolePlate, kConnectionHoleBeam, kSolid
+            kWeldPattern, kWeldLine, kFeatureObject, kBeamShortening, kConnectionHolePlate, kConnectionHoleBeam, kSolid, kUserAutoConstructionObject
         }
 
-        // Kinds whose name is not "k" + class name; the first one is the class's own kind. A joint
-        // reports itself as a solid (TTNREADJOINTS looks for joints among the solids).
+        // Kinds whose name is not "k" + class name; the first one is the class's own kind.
         static readonly Dictionary<string, eObjectType[]> kindNames = new Dictionary<string, eObjectType[]>
         {
             { "AtomicElement", new[] { eObjectType.kAtomicElementObject } },
             { "Beam", new[] { eObjectType.kBeamObject, eObjectType.kBaseBeam } },
             { "Plate", new[] { eObjectType.kPlate, eObjectType.kPlateObject } },
             { "Grating", new[] { eObjectType.kGratingPanel } },
-            { "UserAutoConstructionObject", new[] { eObjectType.kSolid } },
         };
 
         static eObjectType[] KindsOf(Type t)
@@ -115,10 +113,15 @@ namespace Autodesk.AdvanceSteel.CADAccess
         public static ObjectId GetReprId(FilerObject obj) { return new ObjectId(obj.HandleValue); }
     }
 
-    /// <summary>Changes reach the drawing at once, so Commit has nothing left to do.</summary>
+    /// <summary>Changes reach the drawing at once, so Commit and Abort only end the transaction.</summary>
     public partial class Transaction
     {
-        public void Commit() { }
+        internal static int OpenCount;
+        bool ended;
+        internal Transaction() { OpenCount++; }
+        public void Commit() { End(); }
+        public void Abort() { End(); }
+        void End() { if (!ended) OpenCount--; ended = true; }
     }
 
     public static partial class TransactionManager

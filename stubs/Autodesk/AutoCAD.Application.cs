@@ -52,17 +52,18 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public EditorInput.Editor Editor { get { return editor; } }
         public Database Database { get { return AcadDrawing.Db; } }
         public TransactionManager TransactionManager { get { return AcadDrawing.Db.TransactionManager; } }
-        public DocumentLock LockDocument() { return new DocumentLock(); }
+        public DocumentLock LockDocument() { StubDrawing.DrawingLocks++; return new DocumentLock(); }
 
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
-            StubDrawing.RunHostCommand(command);
+            StubDrawing.Queued.Add(command);
         }
     }
 
     public partial class DocumentLock : IDisposable
     {
-        public void Dispose() { }
+        bool disposed;
+        public void Dispose() { if (!disposed) StubDrawing.DrawingLocks--; disposed = true; }
     }
 }
 
@@ -86,8 +87,10 @@ namespace Autodesk.AutoCAD.EditorInput
             StubDrawing.Messages.Add(parameter.Length > 0 ? string.Format(message, parameter) : message);
         }
 
+        /// <summary>Runs a host command at once; only a command in the document's context can.</summary>
         public void Command(params object[] parameter)
         {
+            if (!StubDrawing.InDocumentCommand) throw new Runtime.Exception("eInvalidInput: Editor.Command called in the application context");
             StubDrawing.RunHostCommand(string.Join(" ", parameter.Select(p => Convert.ToString(p, System.Globalization.CultureInfo.InvariantCulture))));
         }
     }
@@ -103,7 +106,7 @@ namespace Autodesk.AutoCAD.Interop
 
     public partial class AcadDocument
     {
-        public void SendCommand(string command) { StubDrawing.RunHostCommand(command); }
+        public void SendCommand(string command) { StubDrawing.Queued.Add(command); }
     }
 }
 

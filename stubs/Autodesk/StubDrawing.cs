@@ -27,6 +27,17 @@ namespace Autodesk.Stub
         /// <summary>Every host command string the plug-in sent, in order.</summary>
         public static readonly List<string> SentCommands = new List<string>();
 
+        /// <summary>Whether a command runs in the document's context (one without the Session flag);
+        /// Editor.Command works only there.</summary>
+        public static bool InDocumentCommand;
+
+        /// <summary>Host commands sent with SendCommand or SendStringToExecute: they wait until the
+        /// command or window event that sent them has ended (RunQueued).</summary>
+        public static readonly List<string> Queued = new List<string>();
+
+        /// <summary>Drawing (AutoCAD) document locks not yet disposed.</summary>
+        public static int DrawingLocks;
+
         /// <summary>Whether any steel object sits on the layer of that name (set by the steel side;
         /// Database.Purge keeps such layers).</summary>
         public static Func<string, bool> LayerInUse = name => false;
@@ -43,7 +54,10 @@ namespace Autodesk.Stub
 
         public static void Reset()
         {
-            Messages.Clear(); Selection.Clear(); Marked.Clear(); SentCommands.Clear();
+            Messages.Clear(); Selection.Clear(); Marked.Clear(); SentCommands.Clear(); Queued.Clear();
+            DrawingLocks = 0;
+            AdvanceSteel.DocumentManagement.DocumentManager.LockCount = 0;
+            AdvanceSteel.CADAccess.Transaction.OpenCount = 0;
             foreach (Action reset in Resetters) reset();
         }
 
@@ -53,7 +67,23 @@ namespace Autodesk.Stub
             foreach (var describer in Describers)
                 foreach (var pair in describer()) all[pair.Key] = pair.Value;
             all["marked"] = string.Join(" ", Marked.OrderBy(h => h).Select(h => h.ToString("X")));
+            int steelLocks = AdvanceSteel.DocumentManagement.DocumentManager.LockCount, steelTransactions = AdvanceSteel.CADAccess.Transaction.OpenCount;
+            int drawingTransactions = AcadDrawing.Db.TransactionManager.open.Count;
+            if (steelLocks + steelTransactions + DrawingLocks + drawingTransactions > 0)
+                all["~left"] = "Left open: " + steelLocks + " steel document lock(s), " + steelTransactions + " steel transaction(s), " +
+                    DrawingLocks + " drawing document lock(s), " + drawingTransactions + " drawing transaction(s)";
             return all;
+        }
+
+        /// <summary>Runs the queued host commands, in the order they were sent.</summary>
+        public static void RunQueued()
+        {
+            while (Queued.Count > 0)
+            {
+                string line = Queued[0];
+                Queued.RemoveAt(0);
+                RunHostCommand(line);
+            }
         }
 
         /// <summary>Runs one host command line the plug-in sent (ed.Command, SendCommand,

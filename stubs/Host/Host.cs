@@ -59,7 +59,7 @@ namespace Autodesk.Stub
             {
                 Console.Write("Command: ");
                 string line = input.ReadLine();
-                if (line == null || line.Trim().Equals("QUIT", StringComparison.OrdinalIgnoreCase)) return 0;
+                if (line == null || line.Trim().Equals("QUIT", StringComparison.OrdinalIgnoreCase)) { Reset(); return 0; }
                 Console.Write(Run(line));
             }
         }
@@ -195,11 +195,16 @@ namespace Autodesk.Stub
                 object target = null;
                 if (!method.IsStatic && !instances.TryGetValue(method.DeclaringType, out target))
                     instances[method.DeclaringType] = target = Activator.CreateInstance(method.DeclaringType, true);
-                method.Invoke(target, null);
+                // A command without the Session flag runs in the document's context.
+                StubDrawing.InDocumentCommand = !method.GetCustomAttributes(false).Any(a => a.GetType().Name == "CommandMethodAttribute" &&
+                    a.GetType().GetProperty("Flags").GetValue(a).ToString().Contains("Session"));
+                try { method.Invoke(target, null); }
+                finally { StubDrawing.InDocumentCommand = false; }
             });
         }
 
-        /// <summary>Runs the action on the UI thread and tells what changed since the last printout:
+        /// <summary>Runs the action on the UI thread, then the host commands it queued, and tells what
+        /// changed since the last printout:
         /// message boxes, new, changed and removed parts of the drawing, command-line messages, or
         /// the exception the action ended with.</summary>
         public static string Do(Action action)
@@ -208,7 +213,7 @@ namespace Autodesk.Stub
             ui.Invoke(new Action(() =>
             {
                 if (shown == null) Mark(StubDrawing.Describe());
-                try { action(); }
+                try { action(); StubDrawing.RunQueued(); }
                 catch (Exception e)
                 {
                     output.AppendLine("Exception: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
