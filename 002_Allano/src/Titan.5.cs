@@ -482,8 +482,6 @@ namespace Allano
             DocumentManager.LockCurrentDocument();
             Transaction tr = TransactionManager.StartTransaction();
 
-            var ACADapp = Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication as AcadApplication;
-
             // The selection from a previous command is discarded, so only what
             // GetObjectiveElementsID collects now is grouped.
             SelectedObjectsASID.Clear();
