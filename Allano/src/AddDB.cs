@@ -44,15 +44,15 @@ namespace Allano
             string conStr = "Data Source=(LocalDB)\\" + Titan.localDBname + "; AttachDbFilename=" + Titan.as_AstorProfilesBasePath + "; Integrated Security=True";
 
             List<string> rezult = new List<string>();
-            string st1 = "";
-            string st2 = "";
+            string filesReport = "";
+            string errorsReport = "";
 
             string fpathes = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\oledb\\";
             string[] filePaths = Directory.GetFiles(fpathes); // Gets all files from folder
 
             foreach (string g in filePaths) // Cycle
             {
-                bool hhh = false;
+                bool hasWarnings = false;
                 // The check is a substring match, so any name containing ".qry" is run, not only
                 // names ending with it.
                 if (g.Contains(".qry")) // Only .qry files processed
@@ -81,19 +81,19 @@ namespace Allano
                             // Every error shows a message box at once and is also collected for
                             // the summary at the end.
                             msf.MessageBox.Show(excp.Message);
-                            st2 = st2 + excp.Message + "\n\n";
-                            hhh = true;
+                            errorsReport = errorsReport + excp.Message + "\n\n";
+                            hasWarnings = true;
                         }
                     }
                 }
 
                 // Every file in the folder is listed in the summary, even ones that were not run;
                 // files that were not run are shown as OK.
-                st1 += g.Replace(fpathes, "");
-                if (!hhh) st1 += " - OK\n";
-                else st1 += " - с предупреждениями\n";
+                filesReport += g.Replace(fpathes, "");
+                if (!hasWarnings) filesReport += " - OK\n";
+                else filesReport += " - с предупреждениями\n";
             }
-            msf.MessageBox.Show(st1 + "\n\n" + st2, "Результаты записи БД");
+            msf.MessageBox.Show(filesReport + "\n\n" + errorsReport, "Результаты записи БД");
             return;
         }
     }

@@ -109,7 +109,7 @@ namespace Allano
                                 }
                                 else
                                 {
-                                    bool see = true;
+                                    bool onlySimpleShortenings = true;
 
                                     foreach (ObjectId idSel in objectsSelected)
                                     {
@@ -120,7 +120,7 @@ namespace Allano
                                             // beam, and the scan stops at the first one.
                                             if (mySelObject.Type() != FilerObject.eObjectType.kBeamShortening)
                                             {
-                                                see = false;
+                                                onlySimpleShortenings = false;
                                                 break;
                                             }
 
@@ -132,21 +132,21 @@ namespace Allano
                                                 // still qualifies.
                                                 if (mySelObject2.AngleOnY != 0 && mySelObject2.AngleOnZ != 0)
                                                 {
-                                                    see = false;
+                                                    onlySimpleShortenings = false;
                                                     break;
                                                 }
                                             }
                                         }
                                     }
 
-                                    if (see)
+                                    if (onlySimpleShortenings)
                                     {
                                         double myBeamWeight = Math.Round(myBeam.GetWeight(0), 0);
-                                        double bbb = Math.Round(myBeam.GetWeight(2), 0);
+                                        double myBeamWeight2 = Math.Round(myBeam.GetWeight(2), 0);
                                         // Beam weights by methods 0 and 2 are rounded, then
                                         // allowed to differ by less than 5, e.g. 102 and 98
                                         // qualify, 103 and 98 do not.
-                                        if (Math.Abs(myBeamWeight - bbb) < 5)
+                                        if (Math.Abs(myBeamWeight - myBeamWeight2) < 5)
                                         {
                                             isSymmPart = true;
                                         }

@@ -265,7 +265,7 @@ namespace Allano
 
         }
 
-        public static void SetTableTextMargin(Table tableName, int ColumnsNum, int RowsNum)
+        public static void SetTableTextMargin(Table table, int ColumnsNum, int RowsNum)
         {
             // Any failure while setting margins, such as an index outside the table, is silently
             // ignored, and the remaining cells keep their default margins.
@@ -275,10 +275,10 @@ namespace Allano
                 {
                     for (int column = 0; column < ColumnsNum; column++)
                     {
-                        tableName.SetMargin(row, column, CellMargins.Left, Titan.as_textMargin);
-                        tableName.SetMargin(row, column, CellMargins.Right, Titan.as_textMargin);
-                        tableName.SetMargin(row, column, CellMargins.Top, Titan.as_textMargin);
-                        tableName.SetMargin(row, column, CellMargins.Bottom, Titan.as_textMargin);
+                        table.SetMargin(row, column, CellMargins.Left, Titan.as_textMargin);
+                        table.SetMargin(row, column, CellMargins.Right, Titan.as_textMargin);
+                        table.SetMargin(row, column, CellMargins.Top, Titan.as_textMargin);
+                        table.SetMargin(row, column, CellMargins.Bottom, Titan.as_textMargin);
                     }
                 }
             }

@@ -28,17 +28,17 @@ namespace Allano
         public void UnlockMaterial()
         {
             var ts = TransactionManager.StartTransaction();
-            List<ObjectId> a;
-            a = UserInteraction.SelectObjects();
-            KillStrange(a);
-            int CountOfPlates = a.Count();
+            List<ObjectId> selectedIds;
+            selectedIds = UserInteraction.SelectObjects();
+            KillStrange(selectedIds);
+            int CountOfPlates = selectedIds.Count();
             // The material list must be loaded into matArr before SetMat is built from it.
             ReadSQLMat(as_UserBasePath);
-            SetMat ss = new SetMat(CountOfPlates, matArr);
+            SetMat setMat = new SetMat(CountOfPlates, matArr);
             // The dialog is shown only when something is selected. With no selection the command
             // returns at this point.
             if (CountOfPlates > 0)
-                Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(ss);
+                Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(setMat);
             else
             {
                 ts.Commit();
@@ -46,12 +46,12 @@ namespace Allano
             }
             // pickMaterial stays null when the user makes no choice, and then no element is
             // changed.
-            if (ss.pickMaterial != null)
+            if (setMat.pickMaterial != null)
             {
-                foreach (ObjectId p in a)
+                foreach (ObjectId p in selectedIds)
                 {
                     AtomicElement plate = DatabaseManager.Open(p) as AtomicElement;
-                    plate.Material = ss.pickMaterial;
+                    plate.Material = setMat.pickMaterial;
                 }
             }
             ts.Commit();
@@ -61,8 +61,8 @@ namespace Allano
         public void UnlockBoltMaterial()
         {
             var ts = TransactionManager.StartTransaction();
-            List<ObjectId> a;
-            a = UserInteraction.SelectObjects();
+            List<ObjectId> selectedIds;
+            selectedIds = UserInteraction.SelectObjects();
             List<string> BoltTypes = new List<string> {
                 "ScrewBoltPattern", "CircleScrewBoltPattern", "CountableScrewBoltPattern", "FinitRectScrewBoltPattern", "InfinitRectScrewBoltPattern", "InfinitMidScrewBoltPattern"
             };
@@ -70,26 +70,26 @@ namespace Allano
             // Only elements whose runtime type name is one of the screw-bolt pattern types are
             // kept. Other selected objects are ignored, both for the material list and for the
             // count shown in the dialog.
-            var ss = a .Where( x => DatabaseManager.Open ( x ) as AtomicElement != null &&
+            var boltIds = selectedIds .Where( x => DatabaseManager.Open ( x ) as AtomicElement != null &&
                             BoltTypes.Contains( ( DatabaseManager.Open ( x ) as AtomicElement).GetType ().Name ) ).ToList ();
-            List<string> boltsMaterialsNames = new List<string> ();
+            List<string> boltStandards = new List<string> ();
             // Every distinct standard among the chosen bolts is gathered, because the offered
             // materials must be valid for all of them.
-            foreach ( ObjectId p in ss ) {
+            foreach ( ObjectId p in boltIds ) {
                 ScrewBoltPattern screwPattern = DatabaseManager.Open ( p ) as ScrewBoltPattern;
                 if ( screwPattern != null )
-                    if ( ! boltsMaterialsNames.Contains ( screwPattern.Standard ) ) {
-                        boltsMaterialsNames.Add ( screwPattern.Standard );
+                    if ( ! boltStandards.Contains ( screwPattern.Standard ) ) {
+                        boltStandards.Add ( screwPattern.Standard );
                     }
             }
-            ReadSQLBolt ( as_AstorMainBasePath, boltsMaterialsNames );
-            int CountOfBolts = ss.Count ();
+            ReadSQLBolt ( as_AstorMainBasePath, boltStandards );
+            int CountOfBolts = boltIds.Count ();
             // SetMat receives matArr, which ReadSQLBolt has just refilled with the shared
             // materials.
             SetMat setMat = new SetMat ( CountOfBolts, matArr );
             Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog ( setMat );
             if ( setMat.pickMaterial != null ) {
-                foreach ( ObjectId bolt in ss ) {
+                foreach ( ObjectId bolt in boltIds ) {
                     BoltPattern boltPattern = DatabaseManager.Open ( bolt ) as BoltPattern;
                     boltPattern.Material = setMat.pickMaterial;
                 }
@@ -398,9 +398,9 @@ namespace Allano
             };
             string sqlExpression = "";
             List<string> x = new List<string>();
-            foreach (string i in layKeys)
+            foreach (string layKey in layKeys)
             {
-                sqlExpression = "SELECT * FROM Default_STR WHERE [Key] = N'" + i + "'";
+                sqlExpression = "SELECT * FROM Default_STR WHERE [Key] = N'" + layKey + "'";
                 try
                 {
                     using (SqlConnection connection = new SqlConnection(connectionString))

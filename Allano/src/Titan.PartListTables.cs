@@ -46,12 +46,12 @@ namespace Allano
 
 
                 //Количество строк для AssemblyInfo
-                int b1 = AssemblyInfo.Count;
+                int rowCount = AssemblyInfo.Count;
 
                 //Количество колонок
-                int b2 = 10;
+                int columnCount = 10;
 
-                // Row count depends on the weld allowance: b1 part rows plus three header rows,
+                // Row count depends on the weld allowance: rowCount part rows plus three header rows,
                 // plus one "weld lines" row only when the assembly has more than one part or more
                 // than one piece and the weld percentage is positive. This must stay in step with
                 // the condition that fills that row further down, or the weld row indexes past the
@@ -60,19 +60,19 @@ namespace Allano
                 {
                     if (as_weldPercent > 0)
                     {
-                        acTable.SetSize(b1 + 4, b2);
-                        SetTableTextMargin(acTable, b2, b1 + 4);
+                        acTable.SetSize(rowCount + 4, columnCount);
+                        SetTableTextMargin(acTable, columnCount, rowCount + 4);
                     }
                     else
                     {
-                        acTable.SetSize(b1 + 3, b2);
-                        SetTableTextMargin(acTable, b2, b1 + 3);
+                        acTable.SetSize(rowCount + 3, columnCount);
+                        SetTableTextMargin(acTable, columnCount, rowCount + 3);
                     }
                 }
                 else
                 {
-                    acTable.SetSize(b1 + 3, b2);
-                    SetTableTextMargin(acTable, b2, b1 + 3);
+                    acTable.SetSize(rowCount + 3, columnCount);
+                    SetTableTextMargin(acTable, columnCount, rowCount + 3);
                 }
 
                 acTable.SetRowHeight(as_rowHeightDet);
@@ -214,7 +214,7 @@ namespace Allano
                     acTable.Rows[i].Height = as_rowHeightHead;
                 }
 
-                for (int i = 0; i < b1; ++i)
+                for (int i = 0; i < rowCount; ++i)
                 {
 
                     acTable.Cells[i + 3, 1].TextString = AssemblyInfo[i].sasSPnum;
@@ -238,32 +238,32 @@ namespace Allano
 
                 }
 
-                // Same condition as the sizing branch, so row b1 + 3 exists here. With 5% and a
+                // Same condition as the sizing branch, so row rowCount + 3 exists here. With 5% and a
                 // summed weight of 200, column 7 shows 210 and the weld row shows 10.
                 if ((AssemblyInfo.Count > 1 || AssemblyInfo[0].sasQty > 1) && as_weldPercent>0) //если в сборке есть па-ны - выводим 1% for weld lines
                 {
                     // Dividing by 100 stays fractional only if as_weldPercent is not an integer
                     // type; the total shown in column 7 includes the allowance.
                     acTable.Cells[3, 7].TextString = Math.Round(AssemblyWeight * (1 + (as_weldPercent / 100)), as_roundFinalWeight).ToString();
-                    acTable.Cells[b1 + 3, 2].TextString =
+                    acTable.Cells[rowCount + 3, 2].TextString =
                     ReadINI(iniTransPath, "ACADtables", "1% for weld lines");
-                    acTable.Cells[b1 + 3, 6].TextString = Math.Round((AssemblyWeight * (as_weldPercent / 100)), as_roundFinalWeight).ToString();
+                    acTable.Cells[rowCount + 3, 6].TextString = Math.Round((AssemblyWeight * (as_weldPercent / 100)), as_roundFinalWeight).ToString();
 
                     // The name and total columns are merged down through the weld row as well, so
                     // they span every part row plus the allowance row.
-                    acTable.MergeCells(CellRange.Create(acTable, 3, 0, b1 + 3, 0));
-                    acTable.MergeCells(CellRange.Create(acTable, 3, 7, b1 + 3, 7));
+                    acTable.MergeCells(CellRange.Create(acTable, 3, 0, rowCount + 3, 0));
+                    acTable.MergeCells(CellRange.Create(acTable, 3, 7, rowCount + 3, 7));
                     // Merges columns 2 to 5 of the weld row so the translated label has room
                     // across the quantity, section, length and unit weight cells.
-                    acTable.MergeCells(CellRange.Create(acTable, b1 + 3, 2, b1 + 3, 5));
+                    acTable.MergeCells(CellRange.Create(acTable, rowCount + 3, 2, rowCount + 3, 5));
 
                 }          
                 
                 else if (as_weldPercent <= 0)
                 {
                     acTable.Cells[3, 7].TextString = Math.Round(AssemblyWeight, as_roundFinalWeight).ToString();
-                    acTable.MergeCells(CellRange.Create(acTable, 3, 7, b1 + 2, 7));
-                    acTable.MergeCells(CellRange.Create(acTable, 3, 0, b1 + 2, 0));
+                    acTable.MergeCells(CellRange.Create(acTable, 3, 7, rowCount + 2, 7));
+                    acTable.MergeCells(CellRange.Create(acTable, 3, 0, rowCount + 2, 0));
                 }
                 else
                 {
@@ -287,8 +287,8 @@ namespace Allano
 
         /// <summary>
         /// Draws the paint-area list for an assembly. It uses the same layout as the parts list but
-        /// has no weld row, so the size is always b1 + 3. AssemblyInfo may be empty only if the
-        /// merge to row b1 + 2 still accepts it, because row 3 is written regardless.
+        /// has no weld row, so the size is always rowCount + 3. AssemblyInfo may be empty only if the
+        /// merge to row rowCount + 2 still accepts it, because row 3 is written regardless.
         /// </summary>
         public static void DrawTableAssemblyPaint(List<SinglePartInfo> AssemblyInfo, string AssemblyName)
         {
@@ -315,10 +315,10 @@ namespace Allano
                 Table acTable = new Table();
                 TextStyleTable tst = acTrans.GetObject(acCurDb.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
 
-                int b1 = AssemblyInfo.Count;
-                int b2 = 10;
-                acTable.SetSize(b1 + 3, b2);
-                SetTableTextMargin(acTable, b2, b1 + 3);
+                int rowCount = AssemblyInfo.Count;
+                int columnCount = 10;
+                acTable.SetSize(rowCount + 3, columnCount);
+                SetTableTextMargin(acTable, columnCount, rowCount + 3);
                 acTable.SetRowHeight(as_rowHeightDet);
 
                 acTable.Cells[0, 0].TextString =
@@ -359,9 +359,9 @@ namespace Allano
                 acTable.MergeCells(CellRange.Create(acTable, 0, 0, 0, 9));
                 acTable.MergeCells(CellRange.Create(acTable, 1, 5, 1, 7));
                 // Column 0 (assembly name) and column 7 (total area) are merged across all part
-                // rows, from row 3 to the last part row b1 + 2.
-                acTable.MergeCells(CellRange.Create(acTable, 3, 0, b1 + 2, 0));
-                acTable.MergeCells(CellRange.Create(acTable, 3, 7, b1 + 2, 7));
+                // rows, from row 3 to the last part row rowCount + 2.
+                acTable.MergeCells(CellRange.Create(acTable, 3, 0, rowCount + 2, 0));
+                acTable.MergeCells(CellRange.Create(acTable, 3, 7, rowCount + 2, 7));
 
                 for (int i = 0; i <= 9; i++)
                 {
@@ -426,7 +426,7 @@ namespace Allano
                     acTable.Rows[i].Height = as_rowHeightHead;
                 }
 
-                for (int i = 0; i < b1; i++)
+                for (int i = 0; i < rowCount; i++)
                 {
                     acTable.Cells[i + 3, 1].TextString = AssemblyInfo[i].sasSPnum;
                     acTable.Cells[i + 3, 2].TextString = AssemblyInfo[i].sasQty.ToString();
@@ -499,23 +499,23 @@ namespace Allano
 
 
                 //Количество строк для UniteAssemblyInfo
-                int b1 = UniteAssemblyInfo.Count;
+                int rowCount = UniteAssemblyInfo.Count;
 
                 //Количество колонок
-                int b2 = 5;
+                int columnCount = 5;
 
-                // b1 + 5 adds the header, sum, weld and total rows; b1 + 3 adds only the header
-                // and sum rows. Row b1 + 2 (sum) always exists; rows b1 + 3 and b1 + 4 exist only
+                // rowCount + 5 adds the header, sum, weld and total rows; rowCount + 3 adds only the header
+                // and sum rows. Row rowCount + 2 (sum) always exists; rows rowCount + 3 and rowCount + 4 exist only
                 // under this same condition, which is checked again before they are filled.
-                if (b1 > 1 && as_weldPercent > 0)
+                if (rowCount > 1 && as_weldPercent > 0)
                 {
-                    acTable.SetSize(b1 + 5, b2);
-                    SetTableTextMargin(acTable, b2, b1 + 5);
+                    acTable.SetSize(rowCount + 5, columnCount);
+                    SetTableTextMargin(acTable, columnCount, rowCount + 5);
                 }
                 else
                 {
-                    acTable.SetSize(b1 + 3, b2);
-                    SetTableTextMargin(acTable, b2, b1 + 3);
+                    acTable.SetSize(rowCount + 3, columnCount);
+                    SetTableTextMargin(acTable, columnCount, rowCount + 3);
                 }
 
                 acTable.SetRowHeight(as_rowHeightDet);
@@ -603,7 +603,7 @@ namespace Allano
                     acTable.Rows[i].Height = as_rowHeightHead;
                 }
 
-                for (int i = 0; i < b1; ++i)
+                for (int i = 0; i < rowCount; ++i)
                 {
 
                     // Rows start at index 2 because this table has a single header row.
@@ -640,21 +640,21 @@ namespace Allano
 
                 // The sum row merges columns 1 to 4 so the weight spans the full width beside its
                 // label.
-                acTable.MergeCells(CellRange.Create(acTable, b1 + 2, 1, b1 + 2, 4));
-                acTable.Cells[b1 + 2, 0].TextString =
+                acTable.MergeCells(CellRange.Create(acTable, rowCount + 2, 1, rowCount + 2, 4));
+                acTable.Cells[rowCount + 2, 0].TextString =
                     ReadINI(iniTransPath, "ACADtables", "Metal weight:");
-                acTable.Cells[b1 + 2, 1].TextString = Math.Round(ListWeight, as_roundFinalWeight).ToString();
-                if (b1 > 1 && as_weldPercent > 0)
+                acTable.Cells[rowCount + 2, 1].TextString = Math.Round(ListWeight, as_roundFinalWeight).ToString();
+                if (rowCount > 1 && as_weldPercent > 0)
                 {
-                    acTable.MergeCells(CellRange.Create(acTable, b1 + 3, 1, b1 + 3, 4));
-                    acTable.MergeCells(CellRange.Create(acTable, b1 + 4, 1, b1 + 4, 4));
+                    acTable.MergeCells(CellRange.Create(acTable, rowCount + 3, 1, rowCount + 3, 4));
+                    acTable.MergeCells(CellRange.Create(acTable, rowCount + 4, 1, rowCount + 4, 4));
 
-                    acTable.Cells[b1 + 3, 0].TextString =
+                    acTable.Cells[rowCount + 3, 0].TextString =
                      ReadINI(iniTransPath, "ACADtables", "For weld lines");
-                    acTable.Cells[b1 + 4, 0].TextString =
+                    acTable.Cells[rowCount + 4, 0].TextString =
                         ReadINI(iniTransPath, "ACADtables", "Total:");
-                    acTable.Cells[b1 + 3, 1].TextString = Math.Round((AssemblyWeight - ListWeight), as_roundFinalWeight).ToString();
-                    acTable.Cells[b1 + 4, 1].TextString = Math.Round(AssemblyWeight, as_roundFinalWeight).ToString();
+                    acTable.Cells[rowCount + 3, 1].TextString = Math.Round((AssemblyWeight - ListWeight), as_roundFinalWeight).ToString();
+                    acTable.Cells[rowCount + 4, 1].TextString = Math.Round(AssemblyWeight, as_roundFinalWeight).ToString();
                 }
 
                 // Сгенерировать макет таблицы

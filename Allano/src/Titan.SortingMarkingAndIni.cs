@@ -361,7 +361,7 @@ namespace Allano
         {
             Document doc = AcAp.DocumentManager.MdiActiveDocument;
 
-            DocumentLock docField = doc.LockDocument();
+            DocumentLock docLock = doc.LockDocument();
             AcCoreMgd.Database db = AcCoreMgd.HostApplicationServices.WorkingDatabase;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
@@ -408,7 +408,7 @@ namespace Allano
             }
             // The lock is released here, outside the transaction. The queued commands need the
             // document free to run.
-            docField.Dispose();
+            docLock.Dispose();
         }
 
         public static void KillStrange(List<ObjectId> ASobjIDs) // It removes ObjIds of types not listed below
@@ -471,38 +471,38 @@ namespace Allano
 
         public static string ParseINI(string section)
         {
-            string name = "";
+            string prefix = "";
             string sim = "";
-            string nam = "";
+            string dimensions = "";
 
             // The section prefix is everything before the first digit. If the text starts with a
             // digit, or holds none, the prefix stays empty.
             int indx = section.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' });
             if (indx > 0)
-                name = section.Substring(0, indx);
+                prefix = section.Substring(0, indx);
 
             // Trim strips any of the prefix's characters from both ends, not the prefix as a whole
             // string.
-            string lastChar = section.Trim(name.ToCharArray());
-            for (int i = 0; i < lastChar.Length; i++)
+            string remainder = section.Trim(prefix.ToCharArray());
+            for (int i = 0; i < remainder.Length; i++)
             {
-                char let = lastChar[i];
+                char let = remainder[i];
                 if (char.IsLetter(let))
                 {
                     sim = ReadINI(iniNamesPath, "SectionSymbols", let.ToString());
                     // The first letter after the prefix picks a symbol from SectionSymbols, and
                     // Replace then changes every occurrence of it. For example, "L45x45x5" becomes
                     // the name for "L" followed by "45", symbol, "45", symbol, "5".
-                    nam = section.Trim(name.ToCharArray()).Replace(let.ToString(), sim);
+                    dimensions = section.Trim(prefix.ToCharArray()).Replace(let.ToString(), sim);
                     break;
                 }
                 else
-                    nam = section.Trim(name.ToCharArray());
+                    dimensions = section.Trim(prefix.ToCharArray());
             }
         
 
             // Through ReadINI, an unknown prefix falls back to the prefix text itself.
-            string fullName = ReadINI(iniNamesPath, "SectionNames", name) + nam;
+            string fullName = ReadINI(iniNamesPath, "SectionNames", prefix) + dimensions;
             return fullName;
         }
 

@@ -345,7 +345,7 @@ namespace Allano
 					// определить путь к папке базы данных - ищется папка, имя которой заканчивается на RUS.
 					string path = "";
 
-					bool TEMP_PATH_OVERRIDE = false;
+					bool rusFolderFound = false;
 
 					string versionFolder = "";
 
@@ -403,7 +403,7 @@ namespace Allano
 							if (versionFolder == "RUS")
 							{
 								path = item;
-								TEMP_PATH_OVERRIDE = true;
+								rusFolderFound = true;
 
 								// Русские настройки по умолчанию
 								WriteINI(iniOptionsPath, "Options", "language", "Lang_RU");
@@ -431,7 +431,7 @@ namespace Allano
 					// If no RUS folder was found, the English defaults are written even when no
 					// database folder exists. In that case path stays empty and no database paths
 					// are stored.
-					if (!TEMP_PATH_OVERRIDE)
+					if (!rusFolderFound)
 					{
 						if (DBs.Count > 0)
 						{
@@ -512,11 +512,11 @@ namespace Allano
 				DialogResult camnumResult = Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(camnum);
 				if (camnumResult == DialogResult.OK)
 				{
-					CamNumReport form2 = new CamNumReport();
-					form2.Text = ReadINI(iniTransPath, "Dialogs", "Camera Numbering Report");
+					CamNumReport reportForm = new CamNumReport();
+					reportForm.Text = ReadINI(iniTransPath, "Dialogs", "Camera Numbering Report");
 
 					// Немодальное окно отчета
-					Autodesk.AutoCAD.ApplicationServices.Application.ShowModelessDialog(form2);
+					Autodesk.AutoCAD.ApplicationServices.Application.ShowModelessDialog(reportForm);
 				}
 			}
 		}
@@ -633,14 +633,14 @@ namespace Allano
 				else
 				{
 
-					List<MaterialClass> posLayer_list = new List<MaterialClass>();
+					List<MaterialClass> matLayer_list = new List<MaterialClass>();
 					foreach (ObjectId id in SelectedObjectsASID)
 					{
 						AtomicElement atomEl = DatabaseManager.Open(id) as AtomicElement;
 						if (atomEl != null)
 						{
 							bool inCollection = false;
-							foreach (MaterialClass singleLayer in posLayer_list)
+							foreach (MaterialClass singleLayer in matLayer_list)
 							{
 								if (singleLayer.materialName == atomEl.MaterialDescription)
 								{
@@ -653,14 +653,14 @@ namespace Allano
 								MaterialClass newMat = new MaterialClass();
 								newMat.materialName = atomEl.MaterialDescription;
 								newMat.objectIDs.Add(id);
-								posLayer_list.Add(newMat);
+								matLayer_list.Add(newMat);
 							}
 						}
 					}
 
 					int layerIndex = 0;
-					posLayer_list.Sort((x, y) => string.Compare(x.materialName, y.materialName));
-					foreach (MaterialClass layer in posLayer_list)
+					matLayer_list.Sort((x, y) => string.Compare(x.materialName, y.materialName));
+					foreach (MaterialClass layer in matLayer_list)
 					{
 						// Material layers use even indices 0, 2, ... 32, then wrap to 0. Example:
 						// the 18th material gets 34 before the check, so it wraps to 0.

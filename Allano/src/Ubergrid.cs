@@ -41,19 +41,19 @@ namespace Allano
                 Titan.ReadOptions();
                 Titan.CheckVersionPaths();
 
-                grdForm en_form = new grdForm();
+                grdForm gridForm = new grdForm();
 
                 // Each text box shows the raw saved string from the GridOptions section, so the
                 // dialog opens with the last-used grid layout.
-                en_form.txtBoxNumAx.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "numAxes");
-                en_form.txtBoxLetAx.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "letAxes");
-                en_form.txtBoxLvls.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "levels");
-                en_form.txtBoxNumSym.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "numLabels");
-                en_form.txtBoxLetSym.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "letLabels");
+                gridForm.txtBoxNumAx.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "numAxes");
+                gridForm.txtBoxLetAx.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "letAxes");
+                gridForm.txtBoxLvls.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "levels");
+                gridForm.txtBoxNumSym.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "numLabels");
+                gridForm.txtBoxLetSym.Text = Titan.ReadINI(Titan.iniOptionsPath, "GridOptions", "letLabels");
 
                 // The dialog is modal, so the transaction stays open and the document stays locked
                 // until the user closes it.
-                Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(en_form);
+                Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(gridForm);
 
                 // Commit and unlock run on the success path; an exception aborts the transaction,
                 // unlocks and shows its message.

@@ -118,12 +118,12 @@ namespace Allano
                         // Fillet" turns "T1" into "Fillet".
                         for (int k = 0; k <= cols; k++)
                         {
-                            string fileline = table.Cells[1, k].TextString;
+                            string cellText = table.Cells[1, k].TextString;
                             foreach (string line in lines)
                             {
-                                if (line.StartsWith(fileline + " "))
+                                if (line.StartsWith(cellText + " "))
                                 {
-                                    table.Cells[1, k].TextString = line.Replace(fileline + " ", "");
+                                    table.Cells[1, k].TextString = line.Replace(cellText + " ", "");
                                 }
                             }
                         }
