@@ -410,10 +410,9 @@ namespace Allano
                         SqlDataReader reader = command.ExecuteReader();
                         while (reader.Read())
                         {
-                            var buf = reader.GetValue(1).ToString();
                             // A key with no matching row adds nothing, and a key with several rows
                             // adds each of them.
-                            x.Add(buf);
+                            x.Add(reader.GetValue(1).ToString());
                         }
                     }
                 }
@@ -640,8 +639,7 @@ namespace Allano
                     // Save() exposes the joint's stored items, and only their keys are printed.
                     IFiler userFiler = userConstructionObject.Save();
                     Dictionary<string, object> list = userFiler.GetItems();
-                    Dictionary<string, object>.KeyCollection keys = list.Keys;
-                    foreach (string key in keys)
+                    foreach (string key in list.Keys)
                     {
                         ed.WriteMessage(key + "\n");
                     }

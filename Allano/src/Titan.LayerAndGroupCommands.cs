@@ -132,12 +132,12 @@ namespace Allano
                 Beam bm = DatabaseManager.Open(id) as Beam;
                 // The layer name is built from the section type and run name. For example, type
                 // "I" with run name "HEA 200" gives "_I_HEA 200" before cleaning.
-                var name = ("_" + bm.ProfSectionType + "_" + bm.Runname).ToString();
+                var name = "_" + bm.ProfSectionType + "_" + bm.Runname;
 
                 // The loop walks the original string while `name` is replaced, and Replace drops
                 // every occurrence of that character. Only letters, digits and '_' survive, so
                 // "_I_HEA 200" becomes "_I_HEA200".
-                foreach (char ch in name.ToString())
+                foreach (char ch in name)
                 { 
                     if (!Char.IsLetterOrDigit(ch) && ch != '_')
                     {
@@ -395,7 +395,7 @@ namespace Allano
                     DatabaseManager.GetModelObjectIds(out ids, classFilter);
                     foreach(Autodesk.AdvanceSteel.CADLink.Database.ObjectId asID in ids)
                     {
-                        if (DatabaseManager.Open(asID) is AtomicElement aE && null != (FilerObject)aE)
+                        if (DatabaseManager.Open(asID) is AtomicElement aE)
                         {
                             foreach(OriginalLayer ol in originalLayers)
                             {
