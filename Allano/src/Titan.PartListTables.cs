@@ -131,11 +131,11 @@ namespace Allano
 
                 double tableWidth = 0;
 
-                double[] ColWidth = new double[10];
+                double[] ColWidth = new double[columnCount];
 
                 try
                 {
-                    for (int i = 0; i < 10; i++)
+                    for (int i = 0; i < columnCount; i++)
                     {
                         // Any missing or unparsable width throws, and the catch replaces all ten
                         // widths with the defaults, not only the bad one; partial settings are
@@ -164,7 +164,7 @@ namespace Allano
                 // Widths are stored in millimetres; when the drawing unit is inches they are
                 // divided by 25.4, so a 20 mm column becomes about 0.787. tableWidth is
                 // accumulated in the same unit because it is used for positioning.
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < columnCount; i++)
                 {
                     if (inchDrawUnit)
                     {
@@ -369,11 +369,11 @@ namespace Allano
                         acTable.MergeCells(CellRange.Create(acTable, 1, i, 2, i));
                 }
 
-                double[] ColWidth = new double[10];
+                double[] ColWidth = new double[columnCount];
 
                 try
                 {
-                    for (int i = 0; i < 10; i++)
+                    for (int i = 0; i < columnCount; i++)
                     {
                         // The width keys use the PASC prefix, separate from the parts list's ALSC
                         // keys, so each table's widths are configured independently. One bad value
@@ -399,7 +399,7 @@ namespace Allano
                 }
 
 
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < columnCount; i++)
                 {
                     if (inchDrawUnit)
                         acTable.Columns[i].Width = ColWidth[i] / 25.4;
@@ -522,11 +522,11 @@ namespace Allano
 
 
                 //Установка ширины колонок
-                double[] ColWidth = new double[5];
+                double[] ColWidth = new double[columnCount];
 
                 try
                 {
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < columnCount; i++)
                     {
                         ColWidth[i] = double.Parse(ReadINI(iniOptionsPath, "TabColumnWidth", "MLSC" + i.ToString()));
                     }
@@ -545,7 +545,7 @@ namespace Allano
 
                 double tableWidth = 0;
 
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < columnCount; i++)
                 {
 
                     if (inchDrawUnit)

@@ -202,10 +202,10 @@ namespace Allano
 
                 // The width keys are shared with the assembly list, so both tables use the same
                 // configured column widths.
-                double[] widths = new double[7];
+                double[] widths = new double[columnCount];
                 try
                 {
-                    for (int i = 0; i < 7; i++)
+                    for (int i = 0; i < columnCount; i++)
                     {
                         widths[i] = double.Parse(ReadINI(iniOptionsPath, "TabColumnWidth", "ALBC" + i.ToString()));
                     }
@@ -216,7 +216,7 @@ namespace Allano
                 }
 
                 double tableWidth = 0d;
-                for (int col = 0; col < 7; col++)
+                for (int col = 0; col < columnCount; col++)
                 {
                     double width = inchDrawUnit ? widths[col] / 25.4 : widths[col];
                     table.Columns[col].Width = width;
@@ -321,7 +321,7 @@ namespace Allano
                     ""
                 };
 
-                double[] widths = new double[4];
+                double[] widths = new double[columnCount];
                 try
                 {
                     for (int i = 0; i < columnCount; i++)
