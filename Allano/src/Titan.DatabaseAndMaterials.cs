@@ -606,8 +606,8 @@ namespace Allano
             }
             catch
             {
-                // This message text comes from iniTransPath. If the failure happened before line
-                // 497, that path still holds its previous value.
+                // This message text comes from iniTransPath. If the failure happened before it is
+                // set above, that path still holds its previous value.
                 MessageBox.Show(ReadINI(iniTransPath, "Dialogs", "Options file is damaged or doesn’t exist! Default values will be applied."));
             }
         }

@@ -242,8 +242,7 @@ namespace Allano
                 // summed weight of 200, column 7 shows 210 and the weld row shows 10.
                 if ((AssemblyInfo.Count > 1 || AssemblyInfo[0].sasQty > 1) && as_weldPercent>0) //если в сборке есть па-ны - выводим 1% for weld lines
                 {
-                    // Dividing by 100 stays fractional only if as_weldPercent is not an integer
-                    // type; the total shown in column 7 includes the allowance.
+                    // The total shown in column 7 includes the allowance.
                     acTable.Cells[3, 7].TextString = Math.Round(AssemblyWeight * (1 + (as_weldPercent / 100)), as_roundFinalWeight).ToString();
                     acTable.Cells[rowCount + 3, 2].TextString =
                     ReadINI(iniTransPath, "ACADtables", "1% for weld lines");

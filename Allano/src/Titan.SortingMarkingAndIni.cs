@@ -386,8 +386,6 @@ namespace Allano
                     else if (commandAST == 2)
                     {
                         doc.SendStringToExecute("._AstM4CommUnmarkObjects" + "\n", false, false, true);
-                        // Switching to the main-structure representation after unmarking is the
-                        // workaround for the mark display described in the existing comment.
                         doc.SendStringToExecute("._AstM4SwitchReprMode MAINSTRUCTURE" + "\n", false, false, true);     // workaround for blinking mark
                     }
                     else if (commandAST == 3)

@@ -19,8 +19,7 @@ namespace Allano
 		[AR.CommandMethodAttribute("TEST_GROUP", "TTNBOM", "ТТНВЕД", AR.CommandFlags.Modal | AR.CommandFlags.UsePickSet | AR.CommandFlags.Redraw)]
 		public void GetModelInfo()
 		{
-			// The document stays locked until the matching unlock. Early returns that skip the
-			// unlock leave it locked.
+			// The document stays locked until the matching unlock.
 			Autodesk.AdvanceSteel.DocumentManagement.DocumentManager.LockCurrentDocument();
 			if (!CheckLicense())
 			{
@@ -122,8 +121,7 @@ namespace Allano
 						}
 					}
 					// The weld allowance is added only to a newly built entry with more than one
-					// single part. Integer division by 100 in as_weldPercent / 100 would drop the
-					// fraction if that field is an integer type.
+					// single part.
 					if (mpInfo.mpiSPQty > 1) mpInfo.mpiWeight *= (1 + as_weldPercent / 100);
 					if (!MPnameExists)
 					{
